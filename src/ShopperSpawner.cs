@@ -178,6 +178,8 @@ public class ShopperSpawner : MonoBehaviour {
 	void Start () {
 		// Cached once; steps added after Start never play.
 		stepCount = steps.Count;
+		// The first step's time counts from here, as each later one counts from the step before.
+		nextStepTime = Time.time + steps[0].time;
 	}
 
 	// Update is called once per frame
