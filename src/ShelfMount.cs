@@ -14,6 +14,18 @@ public class ShelfMount : MonoBehaviour {
 	
 	}
 
+	// Ticking a toggle in the inspector does its work once, then turns the toggle off.
+	void Update () {
+		if (shouldClear) {
+			shouldClear = false;
+			Clear ();
+		}
+		if (shouldExecute) {
+			shouldExecute = false;
+			Mount ();
+		}
+	}
+
     public void Clear()
     {
         // Walks backwards because destroying a child shifts the indices of later children.

@@ -16,6 +16,8 @@ public class SimpleFadeInOut : MonoBehaviour {
 
     public void Restart()
     {
+        StopAllCoroutines();
+        StartCoroutine(RunFading());
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds domain fragments and a redirect URL set in the inspector.
+/// Sends a page whose address contains none of domainMustContain to redirectURL; a page on one of
+/// them is left alone.
 /// </summary>
 public class WebLocationChecker : MonoBehaviour {
 	public string[] domainMustContain;
@@ -9,5 +10,10 @@ public class WebLocationChecker : MonoBehaviour {
 
 	void Awake()
 	{
+		foreach (var domain in domainMustContain) {
+			if (Application.absoluteURL.Contains(domain))
+				return;
+		}
+		Application.OpenURL(redirectURL);
 	}
 }

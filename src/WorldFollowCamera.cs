@@ -61,6 +61,8 @@ public class WorldFollowCamera : MonoBehaviour {
         // Zoom from the smoothed speed: at rest it is 0.5, and at maxTargetSpeed (20) it is 1.5.
         // Lerp clamps faster speeds.
         var targetSpeedMultiplier = Mathf.Lerp(targetSpeedMinZoom, targetSpeedMaxZoom, targetSpeed / maxTargetSpeed);
+        // Wheel forward brings the camera closer.
+        scale -= mouseScroll * zoomRate;
         scale = Mathf.Clamp(scale, 0.5f, 2);
         // realScale eases toward scale, which is clamped to 0.5 to 2.
         realScale = Mathf.Lerp(realScale, scale, 3f * Time.deltaTime);
