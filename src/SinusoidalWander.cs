@@ -19,7 +19,7 @@ public class SinusoidalWander : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		currentPosition += Time.deltaTime / periodTime;
-        float val = Mathf.Sin(currentPosition * 3.1415927f * 2f);
+        float val = Mathf.Sin(currentPosition * Mathf.PI * 2f);
         // Maps the sine from -1..1 into minValue..maxValue. With periodTime 2, one full cycle
         // takes 2 s.
         val = (maxValue - minValue) * (val / 2f + 0.5f) + minValue;
